@@ -15,6 +15,18 @@ namespace Garbeno.RephraseRTLComment
 
 		#region IDTCommandTarget Members
 
+		public void OnConnection(object application, Extensibility.ext_ConnectMode connectMode, object addInInst, ref System.Array custom)
+		{
+			m_applicationObject = (DTE)application;
+			m_addInInstance = (AddIn)addInInst;
+			// Visual Studio connects with UI setup once, when the add-in is installed: the command is registered then.
+			if (connectMode == Extensibility.ext_ConnectMode.ext_cm_UISetup)
+			{
+				object[] arrContextGUIDS = new object[] { };
+				m_applicationObject.Commands.AddNamedCommand(m_addInInstance, "Rephraser", "Rephraser", "Rephrases the selected RTL comment", true, 59, ref arrContextGUIDS, (int)vsCommandStatus.vsCommandStatusSupported + (int)vsCommandStatus.vsCommandStatusEnabled);
+			}
+		}
+
 		public void OnDisconnection(Extensibility.ext_DisconnectMode disconnectMode, ref System.Array custom) { }
 		public void OnAddInsUpdate(ref System.Array custom) { }
 		public void OnStartupComplete(ref System.Array custom) { }

@@ -1,0 +1,36 @@
+using System;
+using Xunit;
+
+namespace Garbeno.RephraseRTLComment.Tests
+{
+	public class RephraserClassTests
+	{
+		[Fact]
+		public void RephraseComment_PutsTheRunsInReverseOrder()
+		{
+			Assert.Equal("// עולם hello world שלום", RephraserClass.RephraseComment("// שלום hello world עולם"));
+		}
+
+		[Fact]
+		public void RephraseComment_WithPara_WrapsTheLine()
+		{
+			Assert.Equal("//  <para>world שלום</para>", RephraserClass.RephraseComment("// שלום world", true));
+		}
+
+		[Fact]
+		public void RephraseComment_SeveralLines_DropsBlankLinesAndKeepsOnlyTheFirstXmlMarker()
+		{
+			string strText = "/// שלום world" + Environment.NewLine + Environment.NewLine + "/// עולם hello";
+			Assert.Equal("/// world שלום" + Environment.NewLine + "hello עולם", RephraserClass.RephraseComment(strText));
+		}
+
+		[Fact]
+		public void RephraseComment_ReturnsWhatItDoesNotRephraseAsItWas()
+		{
+			foreach (string strText in new string[] { "שלום world", "/// שלום <see cref=\"X\"/>" })
+			{
+				Assert.Equal(strText, RephraserClass.RephraseComment(strText));
+			}
+		}
+	}
+}
