@@ -128,7 +128,7 @@ namespace Garbeno.RephraseRTLComment
 					string strTempString = p_str;
 					//Remove the markings "///" and Left Trim
 					strTempString = strTempString.TrimStart(strCommentType.ToCharArray()).Trim();
-					//Remove the end markings "</[summary/remarks/exc]>"
+					//Set aside the end markings "</[summary/remarks/exc]>", put back after the text
 					int index = strTempString.IndexOf("</");
 					// Without a closing tag the line is returned as it was.
 					if (index < 0)
@@ -145,7 +145,12 @@ namespace Garbeno.RephraseRTLComment
 					string strTempRephrasedText = RephreaseOneLine(strTempString, p_blnAddPara, string.Empty, true);
 					strTempRephrasedText = strTempRephrasedText.TrimStart(' ');
 					//Mark the comment again togehter with the text
-					strRephrasedComment = strCommentType + " " + strStartMarking + strTempRephrasedText;
+					strRephrasedComment = strCommentType + " " + strStartMarking + strTempRephrasedText + strCloseMarking;
+				}
+				else
+				{
+					// A documentation comment of several lines is returned as it was.
+					strRephrasedComment = p_str;
 				}
 			}// END Documentation comment
 			else

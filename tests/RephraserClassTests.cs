@@ -25,9 +25,16 @@ namespace Garbeno.RephraseRTLComment.Tests
 		}
 
 		[Fact]
+		public void RephraseComment_OneLineDocumentationComment_KeepsItsTags()
+		{
+			Assert.Equal("/// <summary>world שלום</summary>", RephraserClass.RephraseComment("/// <summary>שלום world</summary>"));
+		}
+
+		[Fact]
 		public void RephraseComment_ReturnsWhatItDoesNotRephraseAsItWas()
 		{
-			foreach (string strText in new string[] { "שלום world", "/// שלום <see cref=\"X\"/>" })
+			string strDocumentation = "/// <summary>" + Environment.NewLine + "/// שלום world" + Environment.NewLine + "/// </summary>";
+			foreach (string strText in new string[] { "שלום world", "/// שלום <see cref=\"X\"/>", strDocumentation })
 			{
 				Assert.Equal(strText, RephraserClass.RephraseComment(strText));
 			}
