@@ -64,9 +64,6 @@ namespace VisualStudio
 					case "TextSelection.get_TopLine": return host.TopLine;
 					case "TextSelection.get_BottomLine": return host.BottomLine;
 					case "TextSelection.get_Mode": return host.Mode;
-					case "TextSelection.set_Mode":
-						host.Mode = (vsSelectionMode)p_arrArgs[0];
-						return null;
 					// Formatting is Visual Studio's own work.
 					case "TextSelection.SmartFormat":
 					case "TextSelection.Tabify":
