@@ -165,8 +165,9 @@ namespace Garbeno.RephraseRTLComment
 		{
 			string strOneRephrasedLine = string.Empty;
 			string strComment = p_str.TrimStart(p_strCommentType.ToCharArray()).Trim();
-			// Split the comment by the spaces and saparators
-			string[] arrWords = strComment.Split(new char[] { ' ', '-' });
+			// Split the comment by the spaces and saparators, dropping the empty words that spaces in a
+			// row leave, which would count as Hebrew words and as free slots
+			string[] arrWords = strComment.Split(new char[] { ' ', '-' }, StringSplitOptions.RemoveEmptyEntries);
 			string[] arrReOrdered = new string[arrWords.Length];
 			uint intHebWordLastPos = (uint)(arrWords.Length - 1);
 			uint intHebWordCount = 0;

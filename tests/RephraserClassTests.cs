@@ -9,6 +9,7 @@ namespace Garbeno.RephraseRTLComment.Tests
 		public void RephraseComment_PutsTheRunsInReverseOrder()
 		{
 			Assert.Equal("// עולם hello world שלום", RephraserClass.RephraseComment("// שלום hello world עולם"));
+			Assert.Equal("// b c שלום a", RephraserClass.RephraseComment("// a  שלום b c"));
 		}
 
 		[Fact]
