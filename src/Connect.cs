@@ -236,27 +236,27 @@ namespace Garbeno.RephraseRTLComment
 
 		private static void MoveEngWordToStart(string p_strEngWord, ref string[] p_arrReOrdered, uint p_intEngWordsByNow)
 		{
-			int intZeroPosition = FindLastWordInUse(p_arrReOrdered);
+			int intEmptyPosition = FindFirstEmptySlot(p_arrReOrdered);
 			if (p_intEngWordsByNow != 0)
 			{
 				// Shifts the English words already placed one slot right. The new word, which
 				// comes earlier in the source, then goes in front of them.
-				for (int j = intZeroPosition - 1; j >= intZeroPosition - p_intEngWordsByNow; j--)
+				for (int j = intEmptyPosition - 1; j >= intEmptyPosition - p_intEngWordsByNow; j--)
 				{
 					p_arrReOrdered[j + 1] = p_arrReOrdered[j];
 				}
 				//Swap between the new English Word and the Hebrew word
-				p_arrReOrdered[intZeroPosition - p_intEngWordsByNow] = p_strEngWord;
+				p_arrReOrdered[intEmptyPosition - p_intEngWordsByNow] = p_strEngWord;
 			}
 			else
 			{
-				p_arrReOrdered[intZeroPosition] = p_strEngWord;
+				p_arrReOrdered[intEmptyPosition] = p_strEngWord;
 			}
 		}
 
 		private static void MoveHebWordsToStart(uint p_intHebWordLastPos, uint p_intHebWordCount, string[] p_arrWords, ref string[] p_arrReOrdered)
 		{
-			int intFirstPosition = FindLastWordInUse(p_arrReOrdered);
+			int intFirstPosition = FindFirstEmptySlot(p_arrReOrdered);
 			// Start index of the run in the source. Example: last position 4 with count 2 copies
 			// words 3 and 4.
 			uint intFromPosition = p_intHebWordLastPos - p_intHebWordCount + 1;
@@ -271,23 +271,23 @@ namespace Garbeno.RephraseRTLComment
 		/// Returns the index of the first empty slot, which is the next place to write. Returns -1
 		/// only when every slot is filled.
 		/// </summary>
-		private static int FindLastWordInUse(string[] p_arrReOrdered)
+		private static int FindFirstEmptySlot(string[] p_arrReOrdered)
 		{
-			int intZeroPosition = 0;
+			int intEmptyPosition = 0;
 			for (int j = 0; j < p_arrReOrdered.Length; j++)
 			{
 				if (string.IsNullOrEmpty(p_arrReOrdered[j]))
 				{
-					intZeroPosition = j;
+					intEmptyPosition = j;
 					break;
 				}
-				if (j == (p_arrReOrdered.Length - 1) && intZeroPosition == 0)
+				if (j == (p_arrReOrdered.Length - 1) && intEmptyPosition == 0)
 				{
-					intZeroPosition = -1;
+					intEmptyPosition = -1;
 				}
 			}
 
-			return intZeroPosition;
+			return intEmptyPosition;
 		}
 
 		/// <summary>
