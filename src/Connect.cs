@@ -6,7 +6,7 @@ namespace Garbeno.RephraseRTLComment
 {
 	/// <summary>The object for implementing an Add-in.</summary>
 	/// <seealso class='IDTExtensibility2' />
-	public partial class Connect : IDTExtensibility2, IDTCommandTarget
+	public class Connect : IDTExtensibility2, IDTCommandTarget
 	{
 		private DTE m_applicationObject;
 		private AddIn m_addInInstance;
